@@ -130,14 +130,12 @@ namespace Kbase2.Plugins
         {
             MenuItem item = sender as MenuItem;
             checkOne(item);
-            CultureInfo info = item.Tag as CultureInfo;
-            this.Language = info;
+            this.Language = item.Tag as CultureInfo;
         }
 
         public List<CultureInfo> getAvailableDictionaries()
         {
-            String path = DictionaryPath;
-            return getAvailableDictionaries(path);
+            return getAvailableDictionaries(DictionaryPath);
         }
 
         private void loadDictionary()
